@@ -292,7 +292,8 @@ namespace QuickGolf
                         if (isFirstLvl)
                         {
                             // Until the tutorial is passed the first hole is always the tutorial
-                            // hole; after that it is a random inactive hole.
+                            // hole; after that it is a random inactive hole, the tutorial only with
+                            // UseTutLvlInGame.
                             if (!PrefsCenter.IsTutorialPassed) lvl = lvlTutorial;
                             if (PrefsCenter.IsTutorialPassed) lvl = FindNonActive(Level.LevelTypes.ForPlay);
 
@@ -502,8 +503,8 @@ namespace QuickGolf
         }
 
         /// <summary>
-        /// Picks a random inactive piece of the given type; after 50 failed retries it logs and
-        /// returns a piece that may still be active.
+        /// Picks a random inactive piece of the given type, not the tutorial unless UseTutLvlInGame;
+        /// after 50 failed retries it logs and returns a piece that may still be active.
         /// </summary>
         private Level FindNonActive(Level.LevelTypes lvlNeededType)
         {
@@ -515,7 +516,7 @@ namespace QuickGolf
             var lvl = arrLvls[rnd];
 
             var iterCntr = 0;
-            while (lvl.IsActive)
+            while (lvl.IsActive || (lvl == lvlTutorial && !settings.UseTutLvlInGame))
             {
                 rnd = Tools.RandomInt(0, arrLvls.Count);
                 lvl = arrLvls[rnd];
