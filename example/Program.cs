@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using DigitalRuby.RainMaker;
+using GooglePlayGames;
 using UnityEngine;
 using Zenject;
 
@@ -70,6 +72,25 @@ namespace QuickGolf.Example
             ((List<Level>)typeof(LevelsManager).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(levels))
                 .Select(level => (level, type));
 
+        /// <summary>
+        /// The achievement scripts with their IDs filled in as the inspector would, and the sign-in
+        /// script when asked.
+        /// </summary>
+        public static GameObject AddAchievements(bool signIn)
+        {
+            if (signIn) new GameObject("PlayGames").AddComponent<PlayGamesSignIn>();
+            var achievements = new GameObject("Achievements");
+            achievements.AddComponent<UnlockAchievementNew>().successID = "new_success";
+            var unlockBI = achievements.AddComponent<UnlockAchievementBI>();
+            unlockBI.successID = "bi_success";
+            unlockBI.successIDInc = "bi_increment";
+            var unlockTest = achievements.AddComponent<UnlockAchievementTest>();
+            for (int i = 1; i <= 7; i++)
+                typeof(UnlockAchievementTest).GetField("successID" + i).SetValue(unlockTest, "condition_" + i);
+            unlockTest.eventType = UnlockAchievementTest.EventType.Condition;
+            return achievements;
+        }
+
         #region Assets
 
         private static GameObject Hole(string name)
@@ -114,6 +135,17 @@ namespace QuickGolf.Example
     }
 
     /// <summary>
+    /// A script that plays a looping sound through LoopingAudioSource.
+    /// </summary>
+    public class LoopingAudioScript : MonoBehaviour
+    {
+        public LoopingAudioSource Audio { get; private set; }
+
+        private void Start() => Audio = new LoopingAudioSource(this, new AudioClip());
+        private void Update() => Audio.Update();
+    }
+
+    /// <summary>
     /// Runs the scene's frames and calls the course as the game's own callers would.
     /// </summary>
     public static class Program
@@ -154,6 +186,54 @@ namespace QuickGolf.Example
             GolfScene.Camera.transform.SetPosX(levels.CurrentLevel.GetPos.x);
             PlayerLoop.Frame(GolfScene.FrameTime);
             Print("Restart new game", levels);
+
+            Achievements();
+            AudioAndHooks();
+        }
+
+        private static void Achievements()
+        {
+            var achievements = GolfScene.AddAchievements(signIn: true);
+            PlayerPrefs.SetInt("CoinsCount", 500);
+            PlayerPrefs.SetInt("BestLevelScore", 20);
+            PlayerLoop.Frame(GolfScene.FrameTime);
+            achievements.GetComponent<UnlockAchievementNew>().AchievementOK();
+            var unlockBI = achievements.GetComponent<UnlockAchievementBI>();
+            unlockBI.AchievementOK();
+            unlockBI.AchievementINCOK();
+            unlockBI.AchievementINCOK();
+            PlayerLoop.Frame(GolfScene.FrameTime);
+            Console.WriteLine("Achievements kept");
+            foreach (var kept in PlayGamesPlatform.Instance.Progress.OrderBy(k => k.Key))
+                Console.WriteLine($"  {kept.Key}: {kept.Value}");
+        }
+
+        private static void AudioAndHooks()
+        {
+            var script = new GameObject("Rain").AddComponent<LoopingAudioScript>();
+            PlayerLoop.Frame(GolfScene.FrameTime);
+            script.Audio.Play(1);
+            Frames(script, "fade in", 0.25f, 0.25f, 0.25f);
+            script.Audio.Stop();
+            // Each frame takes a deltaTime share of the volume left, so only a frame of a second or
+            // more (back from a pause) lands on zero, where the source stops.
+            Frames(script, "fade out", 0.25f, 0.25f, 1f);
+
+            MenuTestEvent.EarnCoins += coins => Console.WriteLine($"EarnCoins: {coins}");
+            GameTestEvent.LevelComplete += isComplete => Console.WriteLine($"LevelComplete: {isComplete}");
+            MenuTestEvent.EarnCoins(25);
+            GameTestEvent.LevelComplete(true);
+            MenuTestEvent.Gift();
+            Console.WriteLine("Gift: invoked with nothing subscribed");
+        }
+
+        private static void Frames(LoopingAudioScript script, string step, params float[] deltaTimes)
+        {
+            foreach (var deltaTime in deltaTimes)
+            {
+                PlayerLoop.Frame(deltaTime);
+                Console.WriteLine($"Audio {step}: volume {script.Audio.AudioSource.volume:F3}, playing {script.Audio.AudioSource.isPlaying}");
+            }
         }
 
         private static void LevelTest()

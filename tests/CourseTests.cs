@@ -44,20 +44,25 @@ namespace Game.Tests
             }
         }
 
-        private static string LoggedErrors(Action action)
+        /// <summary>
+        /// What Debug.Log and Debug.LogError write while action runs.
+        /// </summary>
+        internal static string Logged(Action action)
         {
-            var errors = new StringWriter();
-            var standardError = Console.Error;
-            Console.SetError(errors);
+            var log = new StringWriter();
+            var (standardOutput, standardError) = (Console.Out, Console.Error);
+            Console.SetOut(log);
+            Console.SetError(log);
             try
             {
                 action();
             }
             finally
             {
+                Console.SetOut(standardOutput);
                 Console.SetError(standardError);
             }
-            return errors.ToString();
+            return log.ToString();
         }
 
         [Fact]
@@ -137,7 +142,7 @@ namespace Game.Tests
             var coins = level.LevelTrans.Find("Coins");
             Assert.All(Enumerable.Range(0, coins.childCount), i => Assert.True(coins.GetChild(i).gameObject.activeSelf));
             Assert.True(level.Flag.enabled);
-            Assert.Contains("Restart level is NULL", LoggedErrors(() => levels.RestartLevel(null, true)));
+            Assert.Contains("Restart level is NULL", Logged(() => levels.RestartLevel(null, true)));
         }
 
         [Fact]
