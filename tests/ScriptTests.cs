@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DigitalRuby.RainMaker;
 using GooglePlayGames;
 using QuickGolf;
 using QuickGolf.Example;
