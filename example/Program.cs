@@ -56,6 +56,15 @@ namespace QuickGolf.Example
         }
 
         /// <summary>
+        /// Fills the settings for the level test mode, before the first frame starts the scene.
+        /// </summary>
+        public static void UseTestLevel(Transform testLevel)
+        {
+            Serialize(Settings, "isLevelTest", true);
+            Serialize(Settings, "testLevel", testLevel);
+        }
+
+        /// <summary>
         /// Sets a [SerializeField] as Unity's serializer would.
         /// </summary>
         public static void Serialize(object target, string field, object value) =>
@@ -238,8 +247,7 @@ namespace QuickGolf.Example
 
         private static void LevelTest()
         {
-            GolfScene.Serialize(GolfScene.Settings, "isLevelTest", true);
-            GolfScene.Serialize(GolfScene.Settings, "testLevel", Resources.LoadAll<Transform>("Levels")[1]);
+            GolfScene.UseTestLevel(Resources.LoadAll<Transform>("Levels")[1]);
             PlayerLoop.Frame(GolfScene.FrameTime);
             var level = GolfScene.Levels.CurrentLevel;
             Console.WriteLine($"Test level {level.Name} at {level.GetPos}: bottom {level.ButtomY:F2}, camera bottom {GolfScene.CameraBottom:F2}");

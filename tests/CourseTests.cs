@@ -88,8 +88,7 @@ namespace Game.Tests
         {
             GolfScene.Build();
             var template = Resources.LoadAll<Transform>("Levels")[1];
-            GolfScene.Serialize(GolfScene.Settings, "isLevelTest", true);
-            GolfScene.Serialize(GolfScene.Settings, "testLevel", template);
+            GolfScene.UseTestLevel(template);
             PlayerLoop.Frame(GolfScene.FrameTime);
             Assert.Equal(1, GolfScene.AllLevels.childCount);
             Assert.Same(GolfScene.AllLevels.GetChild(0), GolfScene.Levels.CurrentLevel.LevelTrans);
@@ -100,8 +99,7 @@ namespace Game.Tests
             GolfScene.Build();
             var piece = GameObject.Instantiate(Resources.LoadAll<Transform>("Levels")[1], new Vector3(30, 3, 0), Quaternion.identity);
             piece.gameObject.SetActive(true);
-            GolfScene.Serialize(GolfScene.Settings, "isLevelTest", true);
-            GolfScene.Serialize(GolfScene.Settings, "testLevel", piece);
+            GolfScene.UseTestLevel(piece);
             PlayerLoop.Frame(GolfScene.FrameTime);
             Assert.Equal(0, GolfScene.AllLevels.childCount);
             Assert.Same(piece, GolfScene.Levels.CurrentLevel.LevelTrans);
