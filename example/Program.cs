@@ -224,9 +224,7 @@ namespace QuickGolf.Example
             script.Audio.Play(1);
             Frames(script, "fade in", 0.25f, 0.25f, 0.25f);
             script.Audio.Stop();
-            // Each frame takes a deltaTime share of the volume left, so only a frame of a second or
-            // more (back from a pause) lands on zero, where the source stops.
-            Frames(script, "fade out", 0.25f, 0.25f, 1f);
+            Frames(script, "fade out", Enumerable.Repeat(0.25f, 15).ToArray());
 
             MenuTestEvent.EarnCoins += coins => Console.WriteLine($"EarnCoins: {coins}");
             GameTestEvent.LevelComplete += isComplete => Console.WriteLine($"LevelComplete: {isComplete}");
@@ -251,6 +249,12 @@ namespace QuickGolf.Example
             PlayerLoop.Frame(GolfScene.FrameTime);
             var level = GolfScene.Levels.CurrentLevel;
             Console.WriteLine($"Test level {level.Name} at {level.GetPos}: bottom {level.ButtomY:F2}, camera bottom {GolfScene.CameraBottom:F2}");
+
+            foreach (var coin in level.Coins)
+                coin.SetActive(false);
+            level.Flag.enabled = false;
+            GolfScene.Levels.LevelNext();
+            Print("Test level next", GolfScene.Levels);
         }
 
         private static void Print(string step, LevelsManager levels)

@@ -84,7 +84,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LevelTestSpawnsATemplateOnceAndReusesAPieceInTheScene()
+        public void LevelTestSpawnsATemplateOnceReplaysItAndReusesAPieceInTheScene()
         {
             GolfScene.Build();
             var template = Resources.LoadAll<Transform>("Levels")[1];
@@ -95,6 +95,12 @@ namespace Game.Tests
             Assert.Equal(template.name, GolfScene.Levels.CurrentLevel.Name);
             Assert.True(GolfScene.Levels.CurrentLevel.IsActive);
             Assert.Equal(GolfScene.CameraBottom, GolfScene.Levels.CurrentLevel.ButtomY, 3);
+
+            var level = GolfScene.Levels.CurrentLevel;
+            level.Flag.enabled = false;
+            GolfScene.Levels.LevelNext();
+            Assert.Same(level, GolfScene.Levels.CurrentLevel);
+            Assert.True(level.Flag.enabled);
 
             GolfScene.Build();
             var piece = GameObject.Instantiate(Resources.LoadAll<Transform>("Levels")[1], new Vector3(30, 3, 0), Quaternion.identity);

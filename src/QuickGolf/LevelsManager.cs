@@ -156,10 +156,16 @@ namespace QuickGolf
         /// <summary>
         /// Advances to the nearest active play hole to the right of the current one, first
         /// deactivating pieces behind the camera and topping up the course when fewer than two play
-        /// holes lie ahead.
+        /// holes lie ahead. The level test mode has no pools, so it restarts its one hole instead.
         /// </summary>
         public void LevelNext()
         {
+            if (settings.IsLevelTest)
+            {
+                RestartLevel(lvlTest, true);
+                return;
+            }
+
             int activeMore = 0;
 
             Level lvlNxt = null;

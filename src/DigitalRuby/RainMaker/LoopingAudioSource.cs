@@ -52,8 +52,7 @@ namespace DigitalRuby.RainMaker
         /// </summary>
         public void Stop()
         {
-            // Only lowers the target; Update stops the source once the volume reaches exactly
-            // zero.
+            // Only lowers the target; Update stops the source once the volume falls below 0.01.
             TargetVolume = 0.0f;
         }
 
@@ -68,7 +67,8 @@ namespace DigitalRuby.RainMaker
                 // target 1, deltaTime 0.02 gives 0.02; Mathf.Lerp clamps the fraction to 1.
                 float newValue = Mathf.Lerp(AudioSource.volume, TargetVolume, Time.deltaTime);
                 AudioSource.volume = newValue;
-                if (newValue == 0.0f)
+                // Each frame keeps a share of the volume, so it never reaches exactly zero.
+                if (TargetVolume == 0.0f && newValue < 0.01f)
                 {
                     AudioSource.Stop();
                 }
