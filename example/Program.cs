@@ -185,9 +185,7 @@ namespace QuickGolf.Example
                 Print("Level next " + i, levels);
             }
 
-            foreach (var coin in levels.CurrentLevel.Coins)
-                coin.SetActive(false);
-            levels.CurrentLevel.Flag.enabled = false;
+            PlayOut(levels.CurrentLevel);
             levels.RestartLevel(levels.CurrentLevel, true);
             Print("Restart level", levels);
 
@@ -250,11 +248,19 @@ namespace QuickGolf.Example
             var level = GolfScene.Levels.CurrentLevel;
             Console.WriteLine($"Test level {level.Name} at {level.GetPos}: bottom {level.ButtomY:F2}, camera bottom {GolfScene.CameraBottom:F2}");
 
+            PlayOut(level);
+            GolfScene.Levels.LevelNext();
+            Print("Test level next", GolfScene.Levels);
+        }
+
+        /// <summary>
+        /// What playing a hole out leaves: its coins taken and its flag reached.
+        /// </summary>
+        private static void PlayOut(Level level)
+        {
             foreach (var coin in level.Coins)
                 coin.SetActive(false);
             level.Flag.enabled = false;
-            GolfScene.Levels.LevelNext();
-            Print("Test level next", GolfScene.Levels);
         }
 
         private static void Print(string step, LevelsManager levels)

@@ -90,13 +90,13 @@ namespace Game.Tests
             var template = Resources.LoadAll<Transform>("Levels")[1];
             GolfScene.UseTestLevel(template);
             PlayerLoop.Frame(GolfScene.FrameTime);
-            Assert.Equal(1, GolfScene.AllLevels.childCount);
-            Assert.Same(GolfScene.AllLevels.GetChild(0), GolfScene.Levels.CurrentLevel.LevelTrans);
-            Assert.Equal(template.name, GolfScene.Levels.CurrentLevel.Name);
-            Assert.True(GolfScene.Levels.CurrentLevel.IsActive);
-            Assert.Equal(GolfScene.CameraBottom, GolfScene.Levels.CurrentLevel.ButtomY, 3);
-
             var level = GolfScene.Levels.CurrentLevel;
+            Assert.Equal(1, GolfScene.AllLevels.childCount);
+            Assert.Same(GolfScene.AllLevels.GetChild(0), level.LevelTrans);
+            Assert.Equal(template.name, level.Name);
+            Assert.True(level.IsActive);
+            Assert.Equal(GolfScene.CameraBottom, level.ButtomY, 3);
+
             level.Flag.enabled = false;
             GolfScene.Levels.LevelNext();
             Assert.Same(level, GolfScene.Levels.CurrentLevel);

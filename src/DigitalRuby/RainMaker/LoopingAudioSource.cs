@@ -67,7 +67,7 @@ namespace DigitalRuby.RainMaker
                 // target 1, deltaTime 0.02 gives 0.02; Mathf.Lerp clamps the fraction to 1.
                 float newValue = Mathf.Lerp(AudioSource.volume, TargetVolume, Time.deltaTime);
                 AudioSource.volume = newValue;
-                // Each frame keeps a share of the volume, so it never reaches exactly zero.
+                // At ordinary frame times the volume only nears zero and never reaches it.
                 if (TargetVolume == 0.0f && newValue < 0.01f)
                 {
                     AudioSource.Stop();
