@@ -112,7 +112,7 @@ namespace QuickGolf
                 // would sit alongside the spawned pool.
                 if (settings.AllLevels.childCount > 0) Debug.LogError("Please, remove unnecessary levels from 'AllLevels'");
 
-                var arrLvlPlay = Resources.LoadAll<Transform>("Levels") as Transform[];
+                var arrLvlPlay = Resources.LoadAll<Transform>("Levels");
                 var holderPlay = new GameObject("LevelsHolder").transform;
                 holderPlay.parent = settings.AllLevels;
                 playLvls = LevelsSpawn(arrLvlPlay, playLvls, holderPlay, Level.LevelTypes.ForPlay);
@@ -126,7 +126,7 @@ namespace QuickGolf
                         i.Flag.transform.position = new Vector3(i.Flag.transform.position.x, i.Flag.transform.position.y, ball.TransBall.position.z + 0.2f);
                 }
 
-                var arrLvlBetwLvls = Resources.LoadAll<Transform>("BtwLevels") as Transform[];
+                var arrLvlBetwLvls = Resources.LoadAll<Transform>("BtwLevels");
                 var holderBtwLvls = new GameObject("BtwLvlsHolder").transform;
                 holderBtwLvls.parent = settings.AllLevels;
                 btwLvls = LevelsSpawn(arrLvlBetwLvls, btwLvls, holderBtwLvls, Level.LevelTypes.BetweenLevels);
@@ -498,7 +498,7 @@ namespace QuickGolf
 
         private Level LevelSpawn(Transform transLevel, Transform parent, Level.LevelTypes levelType)
         {
-            var tr = GameObject.Instantiate(transLevel, transLevel.position, transLevel.rotation) as Transform;
+            var tr = GameObject.Instantiate(transLevel, transLevel.position, transLevel.rotation);
             tr.name = transLevel.name;
             tr.parent = parent;
             tr.gameObject.SetActive(false);
