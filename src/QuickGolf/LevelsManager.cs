@@ -328,15 +328,15 @@ namespace QuickGolf
         }
 
         /// <summary>
-        /// Moves lvldAdj so the facing edge vertex of its field mesh lands on the facing edge
+        /// Moves lvlAdj so the facing edge vertex of its field mesh lands on the facing edge
         /// vertex of lvlStatic; lvlStatic itself never moves.
         /// </summary>
-        private void Match(Level lvlStatic, Level lvldAdj)
+        private void Match(Level lvlStatic, Level lvlAdj)
         {
             // Whichever piece has the smaller x decides the sides: the left piece gives its right
             // edge, the right piece gives its left edge, and the vertex index (0 or 1) follows the
             // side.
-            bool isStaticLvlLeft = lvlStatic.GetPos.x < lvldAdj.GetPos.x;
+            bool isStaticLvlLeft = lvlStatic.GetPos.x < lvlAdj.GetPos.x;
 
             int idStaticSide = 0, idAdjSide = 0;
 
@@ -355,8 +355,8 @@ namespace QuickGolf
                 fieldStatic = lvlStatic.FieldR;
                 sideV3Static = lvlStatic.MeshRVertices;
 
-                fieldDynamic = lvldAdj.FieldL;
-                sideV3Dynamic = lvldAdj.MeshLVertices;
+                fieldDynamic = lvlAdj.FieldL;
+                sideV3Dynamic = lvlAdj.MeshLVertices;
 
             }
             else
@@ -367,8 +367,8 @@ namespace QuickGolf
                 fieldStatic = lvlStatic.FieldL;
                 sideV3Static = lvlStatic.MeshLVertices;
 
-                fieldDynamic = lvldAdj.FieldR;
-                sideV3Dynamic = lvldAdj.MeshRVertices;
+                fieldDynamic = lvlAdj.FieldR;
+                sideV3Dynamic = lvlAdj.MeshRVertices;
 
             }
 
@@ -379,7 +379,7 @@ namespace QuickGolf
             // exactly, e.g. (10,2) minus (12,5) gives a shift of (-2,-3).
             Vector3 nextNearestPos = nextPointAct - nextPointAdj;
 
-            lvldAdj.SetPos3D(lvldAdj.GetPos + nextNearestPos);
+            lvlAdj.SetPos3D(lvlAdj.GetPos + nextNearestPos);
         }
 
         private void CheckLevelActual(Level lvl)
@@ -400,8 +400,6 @@ namespace QuickGolf
         /// </summary>
         private Level FindProperLvl(Level lvlBfr, Level.LevelTypes lvlNeededType)
         {
-            var v3EndLvl = lvlBfr.FieldR.TransformPoint(lvlBfr.MeshRVertices[0]);
-
             List<Level> arrLvls = null;
             if (lvlNeededType == Level.LevelTypes.BetweenLevels) arrLvls = btwLvls;
             else if (lvlNeededType == Level.LevelTypes.ForPlay) arrLvls = playLvls;
